@@ -227,7 +227,7 @@ namespace KNmPigceBD.Tests
         public void LostSessionIsRebuiltAndLoginReplayed()
         {
             KNmPigce records = standIn.Login();
-            KNmPigce sql = standIn.Login();
+            KNmPigce login = standIn.Login();
             standIn.Restart();
 
             int recsOut;
@@ -237,7 +237,29 @@ namespace KNmPigceBD.Tests
 
             object dataOut;
             string error;
+            Assert.Equal(1, login.ProgramLogin(new object[] { StandIn.User, StandIn.Password }, out dataOut, out error));
+        }
+
+        /// <summary>
+        /// Under Mono a lost session shows up as a timeout, after which the server may already have
+        /// run a write: it is not sent again, but the next call runs on the rebuilt channel.
+        /// </summary>
+        [Fact]
+        public void WriteThatTimedOutIsNotSentAgain()
+        {
+            KNmPigce sql = standIn.Login();
+            KNmPigce updates = standIn.Login();
+            standIn.Restart();
+
+            object dataOut;
+            string error;
+            Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "q" }, out dataOut, out error)).Message);
             Assert.Equal(1, sql.EjecutarSQL(new object[] { "q" }, out dataOut, out error));
+
+            int errorCount;
+            object ownerData = "";
+            Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => updates.AS_ApplyUpdates("dsp", "delta", 0, out errorCount, ref ownerData)).Message);
+            Assert.Equal(DBNull.Value, updates.AS_ApplyUpdates("dsp", "delta", 0, out errorCount, ref ownerData));
         }
 
         [Fact]

@@ -57,9 +57,8 @@ namespace KNmPigceBD
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            // ProgramLogin returns 0 on communication or timeout failures, so a reconnect whose
-            // own login cannot reach the server is not reported here; the retry that follows fails
-            // instead.
+            // ProgramLogin also returns 1 on communication or timeout failures, so a reconnect
+            // whose own login cannot reach the server raises the transport's text.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -81,8 +80,9 @@ namespace KNmPigceBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // Creates a new channel without closing the previous one, and Dispose only ever closes
-            // the newest.
+            // The previous channel is aborted, as it may be faulted; Dispose closes the newest.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IKNmPigceWCF>(valueA, valueB).Channel;
         }
 
@@ -125,12 +125,12 @@ namespace KNmPigceBD
                 result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return result == null ? DBNull.Value : result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
+                // The server may already have applied the delta, so it is not sent again; the
+                // channel is rebuilt for the next call.
                 InicializaServer();
-
-                result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return result == null ? DBNull.Value : result;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -402,7 +402,7 @@ namespace KNmPigceBD
 
         /// <summary>
         /// Returns the server's result code; InicializaServer treats 1 as failure. Transport
-        /// failures return 0 with the exception text in p_txtError instead of throwing.
+        /// failures return 1 with the exception text in p_txtError instead of throwing.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
@@ -427,13 +427,13 @@ namespace KNmPigceBD
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -613,8 +613,8 @@ namespace KNmPigceBD
         }
 
         /// <summary>
-        /// Like the data calls, a lost connection or timeout triggers one reconnect and a retry; an
-        /// exception during the retry is not converted to a COMException.
+        /// Like the data calls, a lost connection triggers one reconnect and a retry; an exception
+        /// during the retry is not converted to a COMException. A timeout reconnects without a retry.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -641,13 +641,12 @@ namespace KNmPigceBD
                 return num;
 
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
+                // The server may already have run the statement, so it is not sent again; the
+                // channel is rebuilt for the next call.
                 InicializaServer();
-                object[] objArray2 = (object[])pDataIN;
-                num = com.EjecutarSQL(objArray2, out objArray, out pStError);
-                pDataOUT = objArray;
-                return num;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -659,8 +658,8 @@ namespace KNmPigceBD
         #endregion
 
         /// <summary>
-        /// A faulted channel must be aborted, because Close on it would throw; this only releases
-        /// the channel made by the last Set_Appserver.
+        /// A faulted channel must be aborted, because Close on it would throw; Set_Appserver has
+        /// already aborted the channels made before the last one.
         /// </summary>
         public void Dispose()
         {
