@@ -15,7 +15,7 @@ namespace KNmPigceBD
         /// This must be the first call. It stores the values that are reused to rebuild the channel
         /// when a call reconnects.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         /// <summary>
         /// Its input is kept and replayed on every automatic reconnect, so it should be called

@@ -34,8 +34,8 @@ namespace KNmPigceBD
         /// Cached connection values that InicializaServer reuses to rebuild the channel without
         /// asking the client.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         /// <summary>
         /// Shown in place of the transport's own text whenever a timeout or lost connection is
         /// reported, so the user sees a session-expired prompt.
@@ -56,7 +56,7 @@ namespace KNmPigceBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // ProgramLogin also returns 1 on communication or timeout failures, so a reconnect
             // whose own login cannot reach the server raises the transport's text.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -72,18 +72,18 @@ namespace KNmPigceBD
         /// to the WCF server.
         /// The COM call never knows there is a WCF/.Net server on the other side.
         /// </summary>
-        /// <param name="valueA"></param>
-        /// <param name="valueB"></param>
+        /// <param name="host"></param>
+        /// <param name="port"></param>
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
 
             // The previous channel is aborted, as it may be faulted; Dispose closes the newest.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<IKNmPigceWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKNmPigceWCF>(host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

@@ -4,7 +4,7 @@ namespace KactusDiscovery
 
     /// <summary>
     /// Makes the client end of the connection to the application server: a net.tcp channel, with
-    /// the session that the service contract requires, at net.tcp://valueA:valueB/{contract name}.
+    /// the session that the service contract requires, at net.tcp://host:port/{contract name}.
     /// </summary>
     /// <typeparam name="T">The service contract.</typeparam>
     public class ServiceWrapper<T>
@@ -12,11 +12,11 @@ namespace KactusDiscovery
         /// <summary>
         /// Creates the channel to the application server.
         /// </summary>
-        /// <param name="valueA">The application server's host name.</param>
-        /// <param name="valueB">The application server's TCP port.</param>
-        public ServiceWrapper(string valueA, string valueB)
+        /// <param name="host">The application server's host name.</param>
+        /// <param name="port">The application server's TCP port.</param>
+        public ServiceWrapper(string host, string port)
         {
-            EndpointAddress address = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
+            EndpointAddress address = new EndpointAddress("net.tcp://" + host + ":" + port + "/" + typeof(T).Name);
             Channel = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), address).CreateChannel();
         }
 
