@@ -40,7 +40,7 @@ namespace KNmPigceBD
         /// Shown in place of the transport's own text whenever a timeout or lost connection is
         /// reported, so the user sees a session-expired prompt.
         /// </summary>
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string SessionExpiredMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         /// <summary>
         /// Default constructor .
@@ -130,7 +130,7 @@ namespace KNmPigceBD
                 // The server may already have applied the delta, so it is not sent again; the
                 // channel is rebuilt for the next call.
                 InicializaServer();
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + SessionExpiredMessage);
             }
             catch (Exception ex)
             {
@@ -245,7 +245,7 @@ namespace KNmPigceBD
             {
                 // Unlike the data and update calls, a timeout here does not reconnect; the caller
                 // gets the session-expired message.
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + SessionExpiredMessage);
             }
             catch (Exception ex)
             {
@@ -278,7 +278,7 @@ namespace KNmPigceBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + SessionExpiredMessage);
             }
             catch (Exception ex)
             {
@@ -313,7 +313,7 @@ namespace KNmPigceBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + SessionExpiredMessage);
             }
             catch (Exception ex)
             {
@@ -350,7 +350,7 @@ namespace KNmPigceBD
             catch (TimeoutException ex)
             {
 
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + SessionExpiredMessage);
             }
             catch (Exception ex)
             {
@@ -387,7 +387,7 @@ namespace KNmPigceBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + SessionExpiredMessage);
             }
             catch (Exception ex)
             {
@@ -467,11 +467,11 @@ namespace KNmPigceBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + SessionExpiredMessage);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + SessionExpiredMessage);
             }
             catch (Exception ex)
             {
@@ -494,11 +494,11 @@ namespace KNmPigceBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + SessionExpiredMessage);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + SessionExpiredMessage);
             }
             catch (Exception ex)
             {
@@ -518,11 +518,11 @@ namespace KNmPigceBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + SessionExpiredMessage);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + SessionExpiredMessage);
             }
             catch (Exception ex)
             {
@@ -546,11 +546,11 @@ namespace KNmPigceBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + SessionExpiredMessage);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + SessionExpiredMessage);
             }
             catch (Exception ex)
             {
@@ -574,11 +574,11 @@ namespace KNmPigceBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + SessionExpiredMessage);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + SessionExpiredMessage);
             }
             catch (Exception ex)
             {
@@ -600,11 +600,11 @@ namespace KNmPigceBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + SessionExpiredMessage);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + SessionExpiredMessage);
             }
             catch (Exception ex)
             {
@@ -646,7 +646,7 @@ namespace KNmPigceBD
                 // The server may already have run the statement, so it is not sent again; the
                 // channel is rebuilt for the next call.
                 InicializaServer();
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + SessionExpiredMessage);
             }
             catch (Exception ex)
             {
