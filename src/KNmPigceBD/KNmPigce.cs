@@ -413,11 +413,9 @@ namespace KNmPigceBD
                 g_data_in = p_data_in;
                 // p_data_in must be an object array; any other value fails the cast and becomes a
                 // COMException.
-                object[] objArray = (object[])p_data_in;
-
-                num = com.ProgramLogin(objArray, out objArr2, out p_txtError);
+                num = com.ProgramLogin((object[])p_data_in, out objArr2, out p_txtError);
                 p_data_out = objArr2;
-                return (num);
+                return num;
             }
             catch (FaultException ex)
             {
@@ -535,9 +533,7 @@ namespace KNmPigceBD
             try
             {
                 object[] objArr;
-                object[] objArray = (object[])pArrPrograma;
-
-                com.BuscarPathProgramaArreglo(objArray, pStParams, pStTipUsua, pStCodUsua, out objArr);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out objArr);
                 pDataOUT = objArr;
             }
             catch (FaultException ex)
@@ -560,13 +556,9 @@ namespace KNmPigceBD
 
         public int GenerarRMT(object pDataIN)
         {
-            int num;
             try
             {
-                object[] objArray = (object[])pDataIN;
-
-                num = com.GenerarRMT(objArray);
-                return num;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -590,9 +582,7 @@ namespace KNmPigceBD
         {
             try
             {
-                object[] objArray = (object[])pDataIN;
-
-                com.AsignaEmpresa(objArray);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -618,13 +608,12 @@ namespace KNmPigceBD
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] objArr, objArray;
+            object[] objArr;
             int num;
 
             try
             {
-                object[] objArray1 = (object[])pDataIN;
-                num = com.EjecutarSQL(objArray1, out objArr, out pStError);
+                num = com.EjecutarSQL((object[])pDataIN, out objArr, out pStError);
                 pDataOUT = objArr;
                 return num;
             }
@@ -635,9 +624,8 @@ namespace KNmPigceBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] objArray2 = (object[])pDataIN;
-                num = com.EjecutarSQL(objArray2, out objArray, out pStError);
-                pDataOUT = objArray;
+                num = com.EjecutarSQL((object[])pDataIN, out objArr, out pStError);
+                pDataOUT = objArr;
                 return num;
 
             }
