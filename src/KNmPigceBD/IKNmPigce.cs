@@ -1,7 +1,6 @@
 namespace KNmPigceBD
 {
     using System;
-    using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 	
     /// <summary>

@@ -4,7 +4,6 @@ namespace KNmPigceBD
     using KNmPigceBD.ServiceReference;
     using Midas;
     using System;
-    using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
     using System.ServiceModel;
     
